@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class ParticleUtils : MonoBehaviour {
+	
+	private ParticleSystem _particleSystem;
+	
+	void OnEnable () {
+		_particleSystem = GetComponent<ParticleSystem>();
+	}
+}
