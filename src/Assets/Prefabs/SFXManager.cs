@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Torvevo;
 
 public class SfxManager : Singleton<SfxManager> {
     // SFX sources
@@ -106,7 +105,7 @@ public class SfxManager : Singleton<SfxManager> {
     }
 	
     // Each entity will call this when they play something
-	public void PlaySFXAt ( Type type, float vol, Vector3 pos, bool isEverywhere, bool variablePitch) {
+	public void PlaySFXAt ( Type type, float vol, Vector3 pos = default(Vector3), bool isEverywhere = true, bool variablePitch = false) {
             // Sort through sound effect items
             switch (type) {
                 case Type.Crash:

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using Torvevo;
 
 public class TribalDrumsManager : Singleton<TribalDrumsManager> {
     public AudioSource drums;

@@ -1,9 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
-using TouchScript;
 using I2.Loc;
 using UnityEngine;
-using ArabicSupport;
 
 public class GameManager : Singleton<GameManager>
 {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using UnityEngine.UI;
-using Torvevo;
 
 public class StarSystem : MonoBehaviour {
     public static StarSystem Instance {

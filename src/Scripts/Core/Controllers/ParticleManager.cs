@@ -63,7 +63,7 @@ public class ParticleManager : Singleton<ParticleManager> {
 			
 	}
 	
-	public void NewParticle (Type particle, Vector3 position, GameObject parent, bool autoDestroy) {
+	public void NewParticle (Type particle, Vector3 position, GameObject parent = null, bool autoDestroy = true) {
 		
 		_particle = RequestParticle (particle, autoDestroy);
 		

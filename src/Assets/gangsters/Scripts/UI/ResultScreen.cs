@@ -76,7 +76,7 @@ public class ResultScreen : GameScreen {
         secondButtonTxt.color = normalAlphaColor;
         
         // actions only if coming from a match run
-        if (Singleton<ScreenManager>.Instance.previousScreen == GameScreens.Run)
+        if (Singleton<ScreenManager>.Instance.previousScreen == GameScreens.InGame)
         {
             consecutiveRuns = PlayerPrefs.GetInt("ConsecutiveRuns", 0);
             PlayerPrefs.SetInt("ConsecutiveRuns", consecutiveRuns + 1);

@@ -1,0 +1,12 @@
+public enum GameScreens
+{
+	Null,
+	InGame,
+	Shop,
+	Settings,
+	Result,
+	Reload,
+	Gift,
+	FreeGift,
+	Share
+}
