@@ -36,7 +36,7 @@ namespace DG.Tweening
 		internal abstract void Startup();
 		internal abstract void Render(float position);
 
-		public void Kill(bool complete = false)
+		internal void Stop(bool complete)
 		{
 			if (killed) return;
 			if (complete)
@@ -47,9 +47,6 @@ namespace DG.Tweening
 			}
 			killed = true;
 		}
-
-		public void Pause() { paused = true; }
-		public bool IsPlaying() { return !killed && !paused; }
 
 		bool TargetDestroyed()
 		{
@@ -267,7 +264,7 @@ namespace DG.Tweening
 		public static int Kill(object targetOrId, bool complete = false)
 		{
 			Tween[] found = active.Where(t => ReferenceEquals(t.target, targetOrId) && !t.killed).ToArray();
-			foreach (Tween t in found) t.Kill(complete);
+			foreach (Tween t in found) t.Stop(complete);
 			return found.Length;
 		}
 
@@ -277,6 +274,14 @@ namespace DG.Tweening
 	public class DOTweenComponent : MonoBehaviour
 	{
 		void Update() { DOTween.UpdateAll(); }
+	}
+
+	// As DOTween's, these accept a tween that was never made (null) and do nothing with it.
+	public static class TweenExtensions
+	{
+		public static void Kill(this Tween t, bool complete = false) { if (t != null) t.Stop(complete); }
+		public static void Pause(this Tween t) { if (t != null) t.paused = true; }
+		public static bool IsPlaying(this Tween t) { return t != null && !t.killed && !t.paused; }
 	}
 
 	public static class TweenSettingsExtensions

@@ -688,13 +688,13 @@ public class ShopScreen : GameScreen
 			switch (type)
             {
                 case GameParams.ItemType.Cars:
-                    carSprites[CarByOrder(id)].material.shader = unAvailableShader;
-                    carSprites[CarByOrder(id)].material.color = unlockedColor;
+                    carSprites[id].material.shader = unAvailableShader;
+                    carSprites[id].material.color = unlockedColor;
 					break;
 					
                  case GameParams.ItemType.Gears:
-                    gearSprites[GearByOrder(id)].material.shader = unAvailableShader;
-                    gearSprites[GearByOrder(id)].material.color = unlockedColor;
+                    gearSprites[id].material.shader = unAvailableShader;
+                    gearSprites[id].material.color = unlockedColor;
 					Debug.Log("Unlocko " + Singleton<ItemManager>.Instance.gearName[GearByOrder(id)]);
                     break;
             }
