@@ -223,7 +223,7 @@ namespace FuryRoads.Example
 			gs.gearSocketPos = def.socket;
 			gs.damage = def.damage;
 			gs.protection = def.protection;
-			gs.distance = def.distance;
+			gs.distance = def.category == GearScript.Category.Drop ? 30 : def.distance;
 			gs.cooldown = def.cooldown;
 			gs.fireRadius = def.fireRadius;
 			gs.fireBullets = def.fireBullets;

@@ -115,9 +115,20 @@ namespace FuryRoads.Example
 			sb.AppendLine("screen: " + screen + "  modal: " + modal);
 			foreach (GameObject go in Engine.AllObjects)
 				foreach (Text t in go.GetComponents<Text>())
-					if (t.isActiveAndEnabled && t.text != "") sb.AppendLine("  " + go.name + ": " + t.text);
+					if (t.isActiveAndEnabled && t.text != "" && Visible(t.transform)) sb.AppendLine("  " + go.name + ": " + t.text);
 			if (!string.IsNullOrEmpty(GUI.lastLabel)) sb.AppendLine("  gui: " + GUI.lastLabel);
 			return sb.ToString();
+		}
+
+		// Hidden behind a faded-out canvas group?
+		static bool Visible(Transform t)
+		{
+			for (; t != null; t = t.parent)
+			{
+				CanvasGroup g = t.GetComponent<CanvasGroup>();
+				if (g != null && g.alpha <= 0f) return false;
+			}
+			return true;
 		}
 
 		public static void Execute(string line)

@@ -171,16 +171,18 @@ namespace UnityEngine
 			foreach (Rigidbody rb in Live<Rigidbody>().ToArray()) rb.Move(dt);
 
 			Collider[] all = Colliders(-1).ToArray();
+			Bounds[] bounds = all.Select(c => c.bounds).ToArray();
+			Rigidbody[] bodies = all.Select(c => c.attachedRigidbody).ToArray();
 			HashSet<long> now = new HashSet<long>();
 			for (int i = 0; i < all.Length; i++)
 			{
 				for (int j = i + 1; j < all.Length; j++)
 				{
 					Collider a = all[i], b = all[j];
-					Rigidbody ra = a.attachedRigidbody, rb = b.attachedRigidbody;
-					if (ra == null && rb == null) continue;
-					if (ra != null && ra == rb) continue;
-					if (!a.bounds.Intersects(b.bounds)) continue;
+					Rigidbody ra = bodies[i], rb = bodies[j];
+					if (ReferenceEquals(ra, null) && ReferenceEquals(rb, null)) continue;
+					if (!ReferenceEquals(ra, null) && ReferenceEquals(ra, rb)) continue;
+					if (!bounds[i].Intersects(bounds[j])) continue;
 					long key = a.id < b.id ? ((long)a.id << 32) | (uint)b.id : ((long)b.id << 32) | (uint)a.id;
 					now.Add(key);
 					contactPairs[key] = new KeyValuePair<Collider, Collider>(a, b);
