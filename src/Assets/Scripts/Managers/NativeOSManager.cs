@@ -245,7 +245,7 @@ public class NativeOSManager : Singleton<NativeOSManager> {
 
 		if (NPBinding.Billing.IsProductPurchased(bundleId))
 		{
-			Debug.Log ("SCREEN: " + ScreenManager.Instance.currentModal.screenType);
+			Debug.Log ("SCREEN: " + ScreenManager.Instance.currentScreen.screenType);
 			if (ScreenManager.Instance.currentScreen.screenType == GameScreens.Shop) {
 
 				ShopScreen.Instance.ShowButtons ();
