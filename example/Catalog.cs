@@ -292,6 +292,17 @@ namespace FuryRoads.Example
 			return gear;
 		}
 
+		static GameObject ExplosiveDrop(string name, Transform prefabs, Vector3 size, int damage, float persistence)
+		{
+			GameObject drop = Obj(name, prefabs);
+			Box(drop, size, Vector3.zero, true);
+			EnemyGearDrop gearDrop = drop.AddComponent<EnemyGearDrop>();
+			gearDrop.damage = damage;
+			gearDrop.persistence = persistence;
+			gearDrop.explosion = true;
+			return drop;
+		}
+
 		static GameObject EnemyPrefab(int id, Transform prefabs, GameObject rocketPrefab)
 		{
 			GameObject enemy = Obj(EnemyNames[id], prefabs);
@@ -329,12 +340,7 @@ namespace FuryRoads.Example
 					car._enemyGear = EnemyGear(enemy, "Shotgun", EnemyGearScript.SubCategory.Shotgun, 5, 20, 3, 30, 4, null);
 					break;
 				case 5:
-					GameObject mine = Obj("EnemyMine", prefabs);
-					Box(mine, new Vector3(2, 1, 2), Vector3.zero, true);
-					EnemyGearDrop drop = mine.AddComponent<EnemyGearDrop>();
-					drop.damage = 40;
-					drop.persistence = 10;
-					drop.explosion = true;
+					GameObject mine = ExplosiveDrop("EnemyMine", prefabs, new Vector3(2, 1, 2), 40, 10);
 					car._enemyGear = EnemyGear(enemy, "Mines", EnemyGearScript.SubCategory.Mines, 40, 40, 4, 0, 1, mine);
 					car._secondEnemyGear = EnemyGear(enemy, "SMG", EnemyGearScript.SubCategory.SMG, 4, 25, 2, 10, 2, null);
 					break;
@@ -351,14 +357,8 @@ namespace FuryRoads.Example
 					heli.Rigidbody = rb;
 					heli.Graphics = mesh;
 					heli.Force = 60000;
-					GameObject bomb = Obj("HeliBomb", prefabs);
-					Box(bomb, new Vector3(3, 2, 3), Vector3.zero, true);
-					EnemyGearDrop bombDrop = bomb.AddComponent<EnemyGearDrop>();
-					bombDrop.damage = 30;
-					bombDrop.persistence = 4;
-					bombDrop.explosion = true;
 					DropItem dropper = enemy.AddComponent<DropItem>();
-					dropper.Prefab = bomb;
+					dropper.Prefab = ExplosiveDrop("HeliBomb", prefabs, new Vector3(3, 2, 3), 30, 4);
 					break;
 				case 9:
 					Man man = enemy.AddComponent<Man>();

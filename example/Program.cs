@@ -78,7 +78,13 @@ namespace FuryRoads.Example
 
 		public static void Key(string code)
 		{
-			Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), code, true));
+			KeyCode key;
+			if (!Enum.TryParse(code, true, out key))
+			{
+				Console.WriteLine("> no key " + code);
+				return;
+			}
+			Input.PressKey(key);
 			Engine.Step(FrameTime);
 		}
 

@@ -351,8 +351,6 @@ namespace UnityEngine
 			}
 		}
 
-		static int lastAdvance(Coroutine co) { return co.waitUntil < 0 ? (int)(-co.waitUntil) : 0; }
-
 		static void Advance(Coroutine co)
 		{
 			while (true)

@@ -69,7 +69,6 @@ namespace UnityEngine
 
 		public static Object Instantiate(Object original) { return Engine.Clone(original, null, null, null); }
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Engine.Clone(original, position, rotation, null); }
-		public static Object Instantiate(Object original, Transform parent) { return Engine.Clone(original, null, null, parent); }
 		public static T Instantiate<T>(T original) where T : Object { return (T)Engine.Clone(original, null, null, null); }
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Engine.Clone(original, position, rotation, null); }
 	}
@@ -88,10 +87,6 @@ namespace UnityEngine
 			this.name = name;
 			components.Add(new Transform { gameObject = this });
 			if (register) Engine.objects.Add(this);
-		}
-		public GameObject(string name, params Type[] types) : this(name)
-		{
-			foreach (Type t in types) AddComponent(t);
 		}
 
 		public Transform transform { get { return (Transform)components[0]; } }
@@ -152,18 +147,6 @@ namespace UnityEngine
 			return null;
 		}
 		public T[] GetComponents<T>() { return components.Where(c => !c.destroyed && c is T).Cast<T>().ToArray(); }
-		public T GetComponentInChildren<T>() where T : Component
-		{
-			T c = GetComponent<T>();
-			if (c != null) return c;
-			foreach (Transform child in transform.children)
-			{
-				c = child.gameObject.GetComponentInChildren<T>();
-				if (c != null) return c;
-			}
-			return null;
-		}
-
 		public static GameObject[] FindGameObjectsWithTag(string tag)
 		{
 			return Engine.objects.Where(o => !o.destroyed && o.activeInHierarchy && o.tag == tag).ToArray();
@@ -184,7 +167,6 @@ namespace UnityEngine
 		public bool CompareTag(string t) { return gameObject.tag == t; }
 		public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
 		public Component GetComponent(Type type) { return gameObject.GetComponent(type); }
-		public T GetComponentInChildren<T>() where T : Component { return gameObject.GetComponentInChildren<T>(); }
 	}
 
 	public class Behaviour : Component
@@ -226,7 +208,6 @@ namespace UnityEngine
 			return Engine.StartCoroutine(this, (IEnumerator)m.Invoke(this, null), methodName);
 		}
 		public void StopCoroutine(string methodName) { Engine.StopCoroutines(this, methodName); }
-		public void StopAllCoroutines() { Engine.StopCoroutines(this, null); }
 	}
 
 	public class YieldInstruction { }

@@ -22,7 +22,6 @@ namespace UnityEngine
 		public Color color = Color.white;
 		public Vector2 mainTextureOffset;
 		public Material(Shader shader) { this.shader = shader; name = shader == null ? "Material" : shader.name; }
-		public Material(Material source) { shader = source.shader; color = source.color; name = source.name; }
 	}
 
 	public class Sprite : Object { }
@@ -65,7 +64,6 @@ namespace UnityEngine
 		[NonSerialized] bool playing;
 		public bool isPlaying { get { return playing && gameObject.activeInHierarchy; } }
 		public void Play() { playing = true; }
-		public void Stop() { playing = false; }
 	}
 
 	public class Animator : Behaviour
@@ -134,11 +132,9 @@ namespace UnityEngine
 	public class CanvasGroup : Component
 	{
 		public float alpha = 1f;
-		public bool interactable = true;
-		public bool blocksRaycasts = true;
 	}
 
-	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+	public enum TextAnchor { UpperLeft, MiddleLeft, MiddleCenter }
 
 	public class GUIStyleState
 	{
@@ -165,7 +161,7 @@ namespace UnityEngine
 		public static int height = 720;
 	}
 
-	public enum KeyCode { None, Backspace, Tab, Return, Escape, Space, LeftArrow, RightArrow, UpArrow, DownArrow }
+	public enum KeyCode { None, Escape }
 
 	public static class Input
 	{
@@ -232,22 +228,13 @@ namespace UnityEngine
 		}
 
 		public static bool HasKey(string key) { return values.ContainsKey(key); }
-		public static void DeleteKey(string key) { values.Remove(key); Save(); }
-		public static void DeleteAll() { values.Clear(); Save(); }
 		public static void SetInt(string key, int value) { Set(key, value.ToString(CultureInfo.InvariantCulture)); }
-		public static void SetFloat(string key, float value) { Set(key, value.ToString(CultureInfo.InvariantCulture)); }
 		public static void SetString(string key, string value) { Set(key, value); }
 		public static int GetInt(string key, int defaultValue = 0)
 		{
 			string v;
 			int i;
 			return values.TryGetValue(key, out v) && int.TryParse(v, NumberStyles.Integer, CultureInfo.InvariantCulture, out i) ? i : defaultValue;
-		}
-		public static float GetFloat(string key, float defaultValue = 0f)
-		{
-			string v;
-			float f;
-			return values.TryGetValue(key, out v) && float.TryParse(v, NumberStyles.Float, CultureInfo.InvariantCulture, out f) ? f : defaultValue;
 		}
 		public static string GetString(string key, string defaultValue = "")
 		{
@@ -259,7 +246,6 @@ namespace UnityEngine
 	public static class Debug
 	{
 		public static void Log(object message) { Console.WriteLine(message); }
-		public static void LogWarning(object message) { Console.WriteLine("Warning: " + message); }
 		public static void LogError(object message) { Console.WriteLine("Error: " + message); }
 		public static void LogException(Exception e) { Console.WriteLine("Exception: " + e); }
 	}

@@ -7,9 +7,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine.Events
 {
-	public delegate void UnityAction();
-	public delegate void UnityAction<T0>(T0 arg0);
-
 	[Serializable]
 	public class PersistentCall
 	{
@@ -38,27 +35,13 @@ namespace UnityEngine.Events
 	[Serializable]
 	public class UnityEvent : UnityEventBase
 	{
-		[NonSerialized] List<UnityAction> listeners = new List<UnityAction>();
-		public void AddListener(UnityAction call) { (listeners = listeners ?? new List<UnityAction>()).Add(call); }
-		public void RemoveListener(UnityAction call) { if (listeners != null) listeners.Remove(call); }
-		public void Invoke()
-		{
-			InvokePersistent();
-			if (listeners != null) foreach (UnityAction a in listeners.ToArray()) a();
-		}
+		public void Invoke() { InvokePersistent(); }
 	}
 
 	[Serializable]
 	public class UnityEvent<T0> : UnityEventBase
 	{
-		[NonSerialized] List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
-		public void AddListener(UnityAction<T0> call) { (listeners = listeners ?? new List<UnityAction<T0>>()).Add(call); }
-		public void RemoveListener(UnityAction<T0> call) { if (listeners != null) listeners.Remove(call); }
-		public void Invoke(T0 arg)
-		{
-			InvokePersistent();
-			if (listeners != null) foreach (UnityAction<T0> a in listeners.ToArray()) a(arg);
-		}
+		public void Invoke(T0 arg) { InvokePersistent(); }
 	}
 }
 
@@ -88,7 +71,6 @@ namespace UnityEngine.UI
 		public string text = "";
 		public int fontSize = 14;
 		public TextAnchor alignment;
-		public Font font;
 	}
 
 	public class Selectable : MonoBehaviour
