@@ -256,7 +256,7 @@ namespace UnityEngine
 			{
 				foreach (FieldInfo f in t.GetFields(All | BindingFlags.DeclaredOnly))
 				{
-					if (f.IsNotSerialized || f.IsInitOnly || f.IsLiteral) continue;
+					if (f.IsDefined(typeof(NonSerializedAttribute), false) || f.IsInitOnly || f.IsLiteral) continue;
 					bool declared = IsEngineType(t) || f.IsPublic || f.IsDefined(typeof(SerializeField), false);
 					if (declared && IsSerializableType(f.FieldType)) list.Add(f);
 				}
