@@ -14,24 +14,21 @@ public class CameraScript : Singleton<CameraScript>
 
 	private Transform target;
 	private Vector3 offset;
+	private float shakeTime;
 	private float shakeTimer;
-	private float shakeStrength;
+	private float shakeStartStrength;
+	private float shakeEndStrength;
 
 	// Follow the player's car
 	public void Init()
 	{
-		target = CarScript.Instance.transform;
-		offset = menuOffset;
 		ResetCamera();
 	}
 
-	// Put the camera at once behind the car
+	// Put the camera at once behind the player's car, in the menu view
 	public void ResetCamera()
 	{
-		if (target == null || target != CarScript.Instance.transform)
-		{
-			target = CarScript.Instance.transform;
-		}
+		target = CarScript.Instance.transform;
 		offset = menuOffset;
 		transform.position = DesiredPosition();
 		transform.LookAt(target);
@@ -49,12 +46,15 @@ public class CameraScript : Singleton<CameraScript>
 		CameraShake(1f, 0f, 1f, 0f);
 	}
 
-	public void CameraShake(float duration, float delay, float strength, float fadeOut)
+	// Shake for duration seconds after delay, from startStrength down to endStrength
+	public void CameraShake(float duration, float delay, float startStrength, float endStrength)
 	{
 		Utils.CallDelayCoroutine(() =>
 		{
+			shakeTime = duration;
 			shakeTimer = duration;
-			shakeStrength = strength;
+			shakeStartStrength = startStrength;
+			shakeEndStrength = endStrength;
 		}, delay);
 	}
 
@@ -86,7 +86,7 @@ public class CameraScript : Singleton<CameraScript>
 		if (shakeTimer > 0)
 		{
 			shakeTimer -= Time.unscaledDeltaTime;
-			transform.position += Random.insideUnitSphere * shakeStrength;
+			transform.position += Random.insideUnitSphere * Mathf.Lerp(shakeEndStrength, shakeStartStrength, shakeTimer / shakeTime);
 		}
 		transform.LookAt(target);
 	}
