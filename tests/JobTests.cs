@@ -11,8 +11,6 @@ namespace FuryRoads.Tests
 	/// <summary>One test a job, played from the start with the example's commands.</summary>
 	public class JobTests
 	{
-		static ResultScreen Result { get { return (ResultScreen)ScreenManager.Instance.currentScreen; } }
-
 		[Fact]
 		public void Start_TheIntroLoadsTheGameSceneOnTheMenuWithMusicAndMissions()
 		{
@@ -48,7 +46,7 @@ namespace FuryRoads.Tests
 			Play.Start();
 			Play.RunToResult();
 			Host.Wait(1);
-			ResultScreen result = Result;
+			ResultScreen result = Play.Result;
 			Assert.Equal(GameManager.Instance.playerScore.ToString(), result.scoreText.text);
 			Assert.Equal("TOP " + PlayerPrefs.GetInt("PlayerBestScore"), result.bestScoreText.text);
 			Assert.Equal(PlayerPrefs.GetInt("PlayerCash").ToString(), result.cashTxt.text);
@@ -86,9 +84,9 @@ namespace FuryRoads.Tests
 			int cash = GameManager.Instance.playerCash;
 			Play.Do("tap SecondButtonAction", "wait 0.2");
 			Assert.Equal(cash + GameParams.coinsEarnedForVideo, GameManager.Instance.playerCash);
-			Assert.Equal(ResultScreen.SecondButtonStatus.Earned, Result.secondButtonStatus);
-			Assert.Equal(GameParams.coinsEarnedForVideo + " CASH EARNED", Result.secondButtonTxt.text);
-			Assert.False(Result.secondButton.interactable);
+			Assert.Equal(ResultScreen.SecondButtonStatus.Earned, Play.Result.secondButtonStatus);
+			Assert.Equal(GameParams.coinsEarnedForVideo + " CASH EARNED", Play.Result.secondButtonTxt.text);
+			Assert.False(Play.Result.secondButton.interactable);
 		}
 
 		[Fact]
@@ -99,7 +97,7 @@ namespace FuryRoads.Tests
 			Host.Wait(1);
 			int queued = GiftManager.Instance.coinsQueue;
 			Assert.InRange(queued, 20, 60);
-			Assert.Equal(ResultScreen.SecondButtonStatus.FreeGift, Result.secondButtonStatus);
+			Assert.Equal(ResultScreen.SecondButtonStatus.FreeGift, Play.Result.secondButtonStatus);
 			int cash = GameManager.Instance.playerCash;
 			Play.Do("tap SecondButtonAction");
 			Assert.Equal(GameScreens.FreeGift, Play.Screen);
@@ -276,7 +274,7 @@ namespace FuryRoads.Tests
 			Assert.Equal(9f, fix.textRect.anchoredPosition.y, 3);
 			Play.RunToResult();
 			Assert.Same(InGameScreen.Instance.wastedSpriteChinese, InGameScreen.Instance.wastedImg.sprite);
-			Assert.Equal(56, Result.scoreText.fontSize);
+			Assert.Equal(56, Play.Result.scoreText.fontSize);
 			Host.Wait(1);
 			Play.Do("tap FirstButtonAction");
 			GiftScreen gift = (GiftScreen)ScreenManager.Instance.currentScreen;

@@ -46,6 +46,8 @@ namespace FuryRoads.Tests
 
 		public static GameScreens Screen { get { return ScreenManager.Instance.currentScreen.screenType; } }
 
+		public static ResultScreen Result { get { return (ResultScreen)ScreenManager.Instance.currentScreen; } }
+
 		public static void RunToResult()
 		{
 			Do("tap StartGame");

@@ -11,8 +11,6 @@ namespace FuryRoads.Tests
 	/// <summary>The rules the jobs rest on, through the game as the start joins it.</summary>
 	public class RuleTests
 	{
-		static ResultScreen Result { get { return (ResultScreen)ScreenManager.Instance.currentScreen; } }
-
 		// ---- missions ----
 
 		[Fact]
@@ -168,19 +166,19 @@ namespace FuryRoads.Tests
 			Host.Wait(1);
 			int cash = GameManager.Instance.playerCash;
 			Assert.True(cash < 100);
-			Assert.Equal(ResultScreen.FirstButtonStatus.CashToGo, Result.firstButtonStatus);
-			Assert.Equal((100 - cash) + " CASH TO GO", Result.firstButtonTxt.text);
+			Assert.Equal(ResultScreen.FirstButtonStatus.CashToGo, Play.Result.firstButtonStatus);
+			Assert.Equal((100 - cash) + " CASH TO GO", Play.Result.firstButtonTxt.text);
 			Assert.DoesNotContain("tap ResultScreen", Play.Capture(() => Play.Do("tap FirstButtonAction")));
 			Assert.Equal(GameScreens.Result, Play.Screen);
-			Assert.Equal(ResultScreen.SecondButtonStatus.EarnCash, Result.secondButtonStatus);
+			Assert.Equal(ResultScreen.SecondButtonStatus.EarnCash, Play.Result.secondButtonStatus);
 			Assert.Equal(0, PlayerPrefs.GetInt("ConsecutiveRuns"));
 
 			Play.Do("tap SecondButtonAction", "wait 0.2", "tap PlayButton", "wait 3", "tap StartGame");
 			PlayerPrefs.SetInt("WatchedVideo", 1);
 			Play.Until(() => Play.Screen == GameScreens.Result, 180, "the result screen");
-			Assert.Equal(ResultScreen.SecondButtonStatus.WaitFor, Result.secondButtonStatus);
-			Assert.Matches(@"^FREE CASH IN \d\d:\d\d$", Result.secondButtonTxt.text);
-			Assert.False(Result.secondButton.interactable);
+			Assert.Equal(ResultScreen.SecondButtonStatus.WaitFor, Play.Result.secondButtonStatus);
+			Assert.Matches(@"^FREE CASH IN \d\d:\d\d$", Play.Result.secondButtonTxt.text);
+			Assert.False(Play.Result.secondButton.interactable);
 		}
 
 		// ---- the store ----
