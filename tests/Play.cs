@@ -17,7 +17,6 @@ namespace FuryRoads.Tests
 		public static void Start(string scene = "GameSceneDralavex", string language = null, Dictionary<string, string> prefs = null)
 		{
 			Billing.ForgetPurchasesForTest();
-			Input.touchPressureSupported = false;
 			string file = null;
 			if (prefs != null)
 			{
