@@ -113,8 +113,6 @@ namespace UnityEngine
 			return true;
 		}
 
-		internal static bool HasMethod(Component c, string name, int argCount) { return Find(c.GetType(), name, argCount) != null; }
-
 		static MethodInfo Find(Type type, string name, int argCount)
 		{
 			string key = type.FullName + ":" + name + ":" + argCount;
