@@ -60,7 +60,7 @@ namespace FuryRoads.Tests
 
 			Play.Do("tap ChartsButton");
 			Assert.True(GameManager.Instance.isLoggedInGameServices);
-			Assert.Contains("Leaderboard Points (ALL_TIME): " + result.scoreText.text, Play.Capture(() => Play.Do("tap ChartsButton")));
+			Assert.Matches(@"Leaderboard Points \(ALL_TIME\): .*\b" + result.scoreText.text + @"\b", Play.Capture(() => Play.Do("tap ChartsButton")));
 			Assert.Contains("OpenURL: http://games.example/moregames", Play.Capture(() => Play.Do("tap MoreGames")));
 			Play.Do("tap ShareButton");
 			Assert.Equal(ModalScreen.ModalScreens.ModalShare, ScreenManager.Instance.currentModal.screenType);
@@ -97,6 +97,10 @@ namespace FuryRoads.Tests
 			Host.Wait(1);
 			int queued = GiftManager.Instance.coinsQueue;
 			Assert.InRange(queued, 20, 60);
+			Play.Restart();
+			Assert.Equal(queued, GiftManager.Instance.coinsQueue);
+			Play.RunToResult();
+			Host.Wait(1);
 			Assert.Equal(ResultScreen.SecondButtonStatus.FreeGift, Play.Result.secondButtonStatus);
 			int cash = GameManager.Instance.playerCash;
 			Play.Do("tap SecondButtonAction");
@@ -319,7 +323,8 @@ namespace FuryRoads.Tests
 			Play.Until(() => Play.Screen == GameScreens.Result, 120, "the result screen");
 			Assert.True(MusicManager.Instance.endgameMusic.isPlaying);
 			Assert.False(MusicManager.Instance.ingameMusic.isPlaying);
-			Play.Do("tap OptionsButton", "tap MuteButton");
+			Play.Do("tap OptionsButton", "tap MuteButton", "tap GoBackButton", "tap PlayButton");
+			Assert.Equal(GameScreens.Reload, Play.Screen);
 			Assert.Equal(0f, AudioListener.volume);
 		}
 
@@ -359,8 +364,11 @@ namespace FuryRoads.Tests
 			Play.Do("tap ShareButton", "tap ShareButton");
 			Assert.Equal(GameScreens.Share, Play.Screen);
 			Assert.Null(ScreenManager.Instance.currentModal);
-			Play.Do("tap ReturnToGame");
+			Play.Do("tap ReturnToGame", "wait 3");
 			Assert.Equal(GameScreens.InGame, Play.Screen);
+			Assert.Equal(GameManager.GameStatus.Start, GameManager.gameStatus);
+			Assert.Equal(0, GameManager.Instance.playerScore);
+			Assert.False(CarScript.Instance.isDead);
 		}
 	}
 }

@@ -14,16 +14,25 @@ namespace FuryRoads.Tests
 	/// <summary>Starts the game as the example does and plays it with the same commands.</summary>
 	static class Play
 	{
+		static string prefsFile;
+
 		public static void Start(string scene = "GameSceneDralavex", string language = null, Dictionary<string, string> prefs = null)
 		{
 			Billing.ForgetPurchasesForTest();
-			string file = null;
+			prefsFile = null;
 			if (prefs != null)
 			{
-				file = Path.GetTempFileName();
-				File.WriteAllLines(file, prefs.Select(kv => kv.Key + "\t" + kv.Value));
+				prefsFile = Path.GetTempFileName();
+				File.WriteAllLines(prefsFile, prefs.Select(kv => kv.Key + "\t" + kv.Value));
 			}
-			Host.Start(scene, file, 1, language);
+			Host.Start(scene, prefsFile, 1, language);
+			Host.Wait(0.1f);
+		}
+
+		/// <summary>Closes the game and opens it again on the PlayerPrefs it saved.</summary>
+		public static void Restart()
+		{
+			Host.Start("GameSceneDralavex", prefsFile, 1);
 			Host.Wait(0.1f);
 		}
 

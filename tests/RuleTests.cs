@@ -230,11 +230,20 @@ namespace FuryRoads.Tests
 		// ---- unlocks and bundles ----
 
 		[Fact]
-		public void Unlocks_NeedTheirGoalAndTheOpenShopShowsTheUnlockedCell()
+		public void Unlocks_NeedTheirGoalCountThePerRunRecordBeforeItClearsAndTheOpenShopShowsTheUnlockedCell()
 		{
 			Play.Start();
 			ItemManager items = ItemManager.Instance;
 			UnlockableManager unlocks = UnlockableManager.Instance;
+			Play.Do("tap StartGame");
+			GameManager.Instance.playerScore = 40;
+			Host.Wait(1.5f);
+			foreach (EnemyCar enemy in Play.All<EnemyCar>().ToArray()) enemy.Explode();
+			CarScript.Instance.transform.position += Vector3.down * 20;
+			Play.Until(() => Play.Screen == GameScreens.Result, 10, "the result screen");
+			Play.Do("tap PlayButton", "wait 3");
+			Assert.Equal(ItemManager.ItemAvailability.NotAvailable, items.carAvailability[38]);
+
 			Play.Do("tap OpenCarsScreen", "wait 1");
 			ShopScreen shop = ShopScreen.Instance;
 			unlocks.smokeSelection = 2;
@@ -248,6 +257,9 @@ namespace FuryRoads.Tests
 			Assert.Equal(shop.unlockedColor, cell.material.color);
 			UnityEngine.UI.Image other = shop.gearContent.GetChild(items.gearIndexOrdered.IndexOf(21)).GetComponent<UnityEngine.UI.Image>();
 			Assert.Equal(shop.lockedColor, other.material.color);
+			unlocks.bustedTimes = 1;
+			unlocks.CheckForDoublesUnlock();
+			Assert.Equal(ItemManager.ItemAvailability.NotAvailable, items.carAvailability[36]);
 		}
 
 		[Fact]

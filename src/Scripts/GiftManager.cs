@@ -84,6 +84,7 @@ public class GiftManager : Singleton<GiftManager>
 
     private void Awake()
     {
+        coinsQueue = PlayerPrefs.GetInt("CoinsQueue", 0);
         halvePercentualsCounter = PlayerPrefs.GetInt("HalvePercentualCounter", 0);
         interstitialCounter = PlayerPrefs.GetInt("InterstitialCounter", 0);
     }

@@ -97,6 +97,7 @@ public class SettingsScreen : GameScreen
 			AudioListener.volume = 0f;
 			MoveKnob (firstKnob, true, true);
 		}
+		GameManager.isMuted = muteOption;
 	
 		SfxManager.Instance.PlaySFXAt (SfxManager.Type.Switch, 0.5f, Vector3.zero, true, true);
 	}

@@ -15,6 +15,6 @@ public class ShareScreen : GameScreen {
 
 	public void ReturnToGame ()
 	{
-		ScreenManager.Instance.ChangeScreen (GameScreens.InGame);
+		ScreenManager.Instance.ChangeScreen (GameScreens.Reload);
 	}
 }

@@ -106,6 +106,7 @@ public class ReloadScreen : GameScreen
 		GameManager.Instance.watchedVideo = false;
 
 		//Clear Destructed Enemies
+		UnlockableManager.Instance.CheckForDoublesUnlock();
 		UnlockableManager.Instance.ResetDestructedEnemies();
 		
 		System.GC.Collect();

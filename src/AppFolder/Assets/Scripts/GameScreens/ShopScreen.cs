@@ -701,7 +701,7 @@ public class ShopScreen : GameScreen
 		
 			Debug.Log("TYPE: " + type);
 			Debug.Log("ID: " + id);
-			Debug.Log("BYORDER: " + GearByOrder(id));
+			Debug.Log("BYORDER: " + (type == GameParams.ItemType.Cars ? CarByOrder(id) : GearByOrder(id)));
 	}
 
 
