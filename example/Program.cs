@@ -52,28 +52,28 @@ namespace FuryRoads.Example
 			return list;
 		}
 
-		/// <summary>A button press: the wired button that calls NAME, or the public method NAME, on the topmost target.</summary>
+		/// <summary>A button press: the button wired to call NAME on an open, visible target, the topmost first.</summary>
 		public static bool Tap(string name)
 		{
-			foreach (MonoBehaviour target in Targets())
+			List<MonoBehaviour> targets = Targets().Where(t => t.isActiveAndEnabled && Visible(t.transform)).ToList();
+			var pressable = Engine.AllObjects.Where(o => o.activeInHierarchy && Visible(o.transform)).SelectMany(o => o.GetComponents<Button>())
+				.SelectMany(b => b.onClick.persistentCalls.Where(c => c.methodName == name).Select(c => new { button = b, target = c.target as MonoBehaviour }))
+				.Where(p => p.target != null && targets.Contains(p.target))
+				.OrderBy(p => targets.IndexOf(p.target)).FirstOrDefault();
+			if (pressable == null)
 			{
-				MethodInfo method = target.GetType().GetMethod(name, BindingFlags.Public | BindingFlags.Instance, null, Type.EmptyTypes, null);
-				if (method == null) continue;
-				Button button = Engine.AllObjects.SelectMany(o => o.GetComponents<Button>())
-					.FirstOrDefault(b => b.onClick.persistentCalls.Any(c => c.target == target && c.methodName == name));
-				if (button != null && !button.IsInteractable())
-				{
-					Console.WriteLine("> " + name + ": the button is not active");
-					return false;
-				}
-				Console.WriteLine("> tap " + target.GetType().Name + "." + name);
-				if (button != null) button.onClick.Invoke();
-				else Engine.Call(target, name);
-				Engine.Step(FrameTime);
-				return true;
+				Console.WriteLine("> no button calls " + name);
+				return false;
 			}
-			Console.WriteLine("> nothing on screen answers " + name);
-			return false;
+			if (!pressable.button.IsInteractable())
+			{
+				Console.WriteLine("> " + name + ": the button is not active");
+				return false;
+			}
+			Console.WriteLine("> tap " + pressable.target.GetType().Name + "." + name);
+			pressable.button.onClick.Invoke();
+			Engine.Step(FrameTime);
+			return true;
 		}
 
 		public static void Key(string code)

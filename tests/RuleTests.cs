@@ -191,6 +191,7 @@ namespace FuryRoads.Tests
 			int car = ItemManager.Instance.carIndexOrdered[1];
 			Play.Do("tap CarButton", "wait 1");
 			Assert.Equal("PURCHASE ERROR", ModalManager.Instance.messageTxt.text);
+			Assert.Contains("> no button calls UnlockItem", Play.Capture(() => Play.Do("tap UnlockItem")));
 			Assert.NotEqual(ItemManager.ItemAvailability.Available, ItemManager.Instance.carAvailability[car]);
 
 			Billing.RecordPurchaseForTest(ItemManager.Instance.carIosBundleId[car]);
