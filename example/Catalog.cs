@@ -353,10 +353,13 @@ namespace FuryRoads.Example
 					ai.enabled = false;
 					FlyingVeichle heli = enemy.AddComponent<FlyingVeichle>();
 					heli.Agent = Obj("Agent", enemy.transform).AddComponent<NavMeshAgent>();
-					heli.Agent.speed = 30;
+					heli.Agent.speed = 50;
 					heli.Rigidbody = rb;
+					rb.useGravity = false;
 					heli.Graphics = mesh;
 					heli.Force = 60000;
+					box.center = new Vector3(0, 8, 0);
+					mesh.transform.localPosition = box.center;
 					DropItem dropper = enemy.AddComponent<DropItem>();
 					dropper.Prefab = ExplosiveDrop("HeliBomb", prefabs, new Vector3(3, 2, 3), 30, 4);
 					break;

@@ -120,8 +120,13 @@ namespace FuryRoads.Example
 			string modal = screens != null && screens.currentModal != null ? screens.currentModal.screenType.ToString() : "none";
 			sb.AppendLine("screen: " + screen + "  modal: " + modal);
 			foreach (GameObject go in Engine.AllObjects)
+			{
 				foreach (Text t in go.GetComponents<Text>())
 					if (t.isActiveAndEnabled && t.text != "" && Visible(t.transform)) sb.AppendLine("  " + go.name + ": " + t.text);
+				foreach (Image img in go.GetComponents<Image>())
+					if (img.isActiveAndEnabled && img.sprite != null && img.sprite.name != go.name && Visible(img.transform) && !InScrollList(img.transform))
+						sb.AppendLine("  " + go.name + ": [" + img.sprite.name + "]");
+			}
 			if (!string.IsNullOrEmpty(GUI.lastLabel)) sb.AppendLine("  gui: " + GUI.lastLabel);
 			return sb.ToString();
 		}
@@ -135,6 +140,17 @@ namespace FuryRoads.Example
 				if (g != null && g.alpha <= 0f) return false;
 			}
 			return true;
+		}
+
+		// A cell of a scroll list (the shop's items)?
+		static bool InScrollList(Transform t)
+		{
+			for (; t.parent != null; t = t.parent)
+			{
+				ScrollRect list = t.parent.GetComponent<ScrollRect>();
+				if (list != null && list.content == t) return true;
+			}
+			return false;
 		}
 
 		public static void Execute(string line)

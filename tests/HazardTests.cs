@@ -47,6 +47,12 @@ namespace FuryRoads.Tests
 			EnemyManager.Instance.SpawnEnemy(EnemyManager.Enemy.Helicopter);
 			EnemyManager.Instance.SpawnEnemy(EnemyManager.Enemy.Man);
 			Play.Until(() => Exists("HeliBomb(Clone)"), 5, "a bomb from the helicopter");
+			GameObject bomb = Engine.AllObjects.First(o => o.name == "HeliBomb(Clone)" && o.activeInHierarchy);
+			int damage = GameManager.Instance.carDamage;
+			Transform car = CarScript.Instance.transform;
+			car.position = new Vector3(bomb.transform.position.x, 0, bomb.transform.position.z) - car.forward * 8;
+			Play.Until(() => !bomb, 1, "the car to drive into the bomb");
+			Assert.True(GameManager.Instance.carDamage >= damage + 30);
 			EnemyCar man = Play.All<EnemyCar>().Single(e => e.GetComponent<Man>() != null);
 			int score = GameManager.Instance.playerScore;
 			man.carDamage += 1000;

@@ -124,7 +124,7 @@ namespace FuryRoads.Tests
 			Host.Wait(0.5f);
 			Assert.Equal(new[] { "DeathBuggy(Clone)", "DeathBuggy(Clone)" }, GameObject.FindGameObjectsWithTag("Enemy").Select(e => e.name));
 			game.playerScore = 40;
-			Host.Wait(0.5f);
+			Play.Until(() => GameObject.FindGameObjectsWithTag("Enemy").Length >= 4, 5, "the next spawns");
 			Assert.Equal(new[] { "DeathBuggy(Clone)", "DeathBuggy(Clone)", "FireWall(Clone)", "Man(Clone)" },
 				GameObject.FindGameObjectsWithTag("Enemy").Select(e => e.name).OrderBy(n => n));
 		}

@@ -1,5 +1,7 @@
-// Plain stand-in for Unity's physics and navigation: a Rigidbody is moved by its velocity each fixed step with
-// its frozen axes held (no gravity, friction or solver); colliders are their world bounds; trigger and collision
+// Plain stand-in for Unity's physics and navigation: a non-kinematic Rigidbody falls under gravity and is moved by
+// its velocity each fixed step with its frozen axes held; colliders are their world bounds; two overlapping solid
+// colliders are pushed apart along the axis of least overlap (shared by mass, a static, kinematic or frozen side
+// does not move) and each loses its speed into the other, with no bounce, friction or spin; trigger and collision
 // Enter/Stay/Exit messages go to both objects of an overlapping pair when one has a Rigidbody; queries (Raycast,
 // RaycastAll, OverlapSphere, CheckSphere) test those bounds with layer masks. NavMesh: the ground plane y = 0 is
 // walkable everywhere and an agent moves nothing itself.
@@ -25,6 +27,7 @@ namespace UnityEngine
 		public float mass = 1f;
 		public float angularDrag = 0.05f;
 		public bool isKinematic;
+		public bool useGravity = true;
 		public RigidbodyConstraints constraints;
 
 		public Vector3 velocity { get { return velocityField; } set { velocityField = Hold(value); } }
@@ -61,7 +64,15 @@ namespace UnityEngine
 			AddForce(d * explosionForce * falloff, mode);
 		}
 
-		internal void Move(float dt) { if (!isKinematic) transform.position += Hold(velocityField) * dt; }
+		internal void Move(float dt)
+		{
+			if (isKinematic) return;
+			if (useGravity) velocity += new Vector3(0, -9.81f, 0) * dt;
+			transform.position += Hold(velocityField) * dt;
+		}
+
+		// Can the solver move this body along the axis?
+		internal bool Free(int axis) { return !isKinematic && (constraints & (RigidbodyConstraints)(2 << axis)) == 0; }
 	}
 
 	public abstract class Collider : Component
@@ -185,6 +196,7 @@ namespace UnityEngine
 					now.Add(key);
 					contactPairs[key] = new KeyValuePair<Collider, Collider>(a, b);
 					Contact(a, b, contacts.Contains(key) ? "Stay" : "Enter");
+					if (!a.isTrigger && !b.isTrigger) Separate(i, j, bounds, bodies);
 				}
 			}
 			foreach (long key in contacts)
@@ -195,6 +207,43 @@ namespace UnityEngine
 				if (p.Key && p.Value && p.Key.gameObject.activeInHierarchy && p.Value.gameObject.activeInHierarchy) Contact(p.Key, p.Value, "Exit");
 			}
 			contacts = now;
+		}
+
+		// Pushes a solid pair apart along the axis of least overlap and takes away the speed each had into the other.
+		static void Separate(int i, int j, Bounds[] bounds, Rigidbody[] bodies)
+		{
+			Bounds a = bounds[i], b = bounds[j];
+			int axis = 0;
+			float least = float.MaxValue;
+			for (int k = 0; k < 3; k++)
+			{
+				float overlap = Math.Min(a.max[k], b.max[k]) - Math.Max(a.min[k], b.min[k]);
+				if (overlap < least) { least = overlap; axis = k; }
+			}
+			if (least <= 0) return;
+			Rigidbody ra = bodies[i], rb = bodies[j];
+			bool freeA = !ReferenceEquals(ra, null) && ra.Free(axis), freeB = !ReferenceEquals(rb, null) && rb.Free(axis);
+			if (!freeA && !freeB) return;
+			float side = a.min[axis] + a.max[axis] < b.min[axis] + b.max[axis] ? -1f : 1f;
+			float shareA = !freeA ? 0f : !freeB ? 1f : rb.mass / (ra.mass + rb.mass);
+			if (freeA) Push(ra, axis, side * least * shareA, bounds, bodies);
+			if (freeB) Push(rb, axis, -side * least * (1f - shareA), bounds, bodies);
+		}
+
+		static void Push(Rigidbody body, int axis, float distance, Bounds[] bounds, Rigidbody[] bodies)
+		{
+			Vector3 delta = new Vector3();
+			delta[axis] = distance;
+			body.transform.position += delta;
+			for (int k = 0; k < bodies.Length; k++)
+			{
+				if (!ReferenceEquals(bodies[k], body)) continue;
+				bounds[k].min += delta;
+				bounds[k].max += delta;
+			}
+			Vector3 v = body.velocity;
+			if (v[axis] * distance < 0) v[axis] = 0;
+			body.velocity = v;
 		}
 
 		static void Contact(Collider a, Collider b, string phase)
