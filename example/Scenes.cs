@@ -161,10 +161,6 @@ namespace FuryRoads.Example
 
 			root("DestructibleManager").AddComponent<DestructibleManager>();
 			root("GiftManager").AddComponent<GiftManager>();
-			MissionManager missions = root("MissionManager").AddComponent<MissionManager>();
-			missions.quest = Quests();
-			missions.questCategorySprite = new[] { Sprite("distance"), Sprite("destroy"), Sprite("collect"), Sprite("time") };
-
 			// Canvas and its panels
 			GameObject canvas = root("Canvas");
 			canvas.AddComponent(typeof(RectTransform));
@@ -175,13 +171,6 @@ namespace FuryRoads.Example
 			SunshineCamera sunshineCamera = cameraGo.AddComponent<SunshineCamera>();
 			cameraScript.flashImg = Image("CameraFlash", canvas.transform);
 			cameraScript.flashImg.color = new Color(1, 1, 1, 0);
-
-			GameObject starsGo = Rect("StarSystem", canvas.transform).gameObject;
-			Group(starsGo);
-			StarSystem stars = starsGo.AddComponent<StarSystem>();
-			stars.starObj = Enumerable.Range(0, 8).Select(i => Image("Star" + i, starsGo.transform).gameObject).ToArray();
-			stars.starPanelTrans = starsGo.GetComponent<RectTransform>();
-			stars.barImg = Image("StarBar", starsGo.transform);
 
 			GameObject missionsModalGo = Rect("MissionsModal", canvas.transform).gameObject;
 			MissionsModal missionsModal = missionsModalGo.AddComponent<MissionsModal>();
@@ -226,6 +215,11 @@ namespace FuryRoads.Example
 				Spawn(140, EnemyManager.Enemy.PeaceBringer), Spawn(170, EnemyManager.Enemy.Gargantua), Spawn(200, EnemyManager.Enemy.Leviathan),
 				Spawn(230, EnemyManager.Enemy.DeathBuggyAlt), Spawn(260, EnemyManager.Enemy.FireWall), Spawn(300, EnemyManager.Enemy.BossFoot)
 			};
+
+			// Script order: GameManager switches the language before the missions write their texts
+			MissionManager missions = root("MissionManager").AddComponent<MissionManager>();
+			missions.quest = Quests();
+			missions.questCategorySprite = new[] { Sprite("distance"), Sprite("destroy"), Sprite("collect"), Sprite("time") };
 
 			EnemyManager enemies = root("EnemyManager").AddComponent<EnemyManager>();
 			enemies.enemyPool = enemies.transform;

@@ -61,6 +61,12 @@ namespace FuryRoads.Example
 			Button("PauseButton", ig.driveInfo.transform, ig, "PauseButton");
 			ig.radiactiveIcon = Image("RadioactiveIcon", ig.driveInfo.transform);
 			ig.oilDropFinalPos = Rect("OilDropTarget", ig.driveInfo.transform);
+			GameObject starsGo = Rect("StarSystem", ig.driveInfo.transform).gameObject;
+			Group(starsGo);
+			StarSystem stars = starsGo.AddComponent<StarSystem>();
+			stars.starObj = Enumerable.Range(0, 8).Select(i => Image("Star" + i, starsGo.transform).gameObject).ToArray();
+			stars.starPanelTrans = starsGo.GetComponent<RectTransform>();
+			stars.barImg = Image("StarBar", starsGo.transform);
 
 			ig.wastedScreen = Rect("WastedScreen", s.transform).gameObject;
 			ig.wastedBg = Image("WastedBg", ig.wastedScreen.transform);

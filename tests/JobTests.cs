@@ -35,6 +35,7 @@ namespace FuryRoads.Tests
 			Assert.True(GameManager.Instance.playerStars >= 1);
 			Play.Until(() => Play.Screen == GameScreens.Result, 120, "the result screen");
 			Assert.Equal(1, UnlockableManager.Instance.wastedTimes);
+			Assert.True(GameManager.Instance.carDamage >= CarScript.Instance.carResistance);
 			Assert.True(GameManager.Instance.playerScore > 0);
 			Host.Wait(2);
 			Assert.Equal(1f, Time.timeScale, 2);
@@ -60,7 +61,7 @@ namespace FuryRoads.Tests
 
 			Play.Do("tap ChartsButton");
 			Assert.True(GameManager.Instance.isLoggedInGameServices);
-			Assert.Matches(@"Leaderboard Points \(ALL_TIME\): .*\b" + result.scoreText.text + @"\b", Play.Capture(() => Play.Do("tap ChartsButton")));
+			Assert.Matches(@"Leaderboard Points \(ALL_TIME\): .*\b" + PlayerPrefs.GetInt("PlayerBestScore") + @"\b", Play.Capture(() => Play.Do("tap ChartsButton")));
 			Assert.Contains("OpenURL: http://games.example/moregames", Play.Capture(() => Play.Do("tap MoreGames")));
 			Play.Do("tap ShareButton");
 			Assert.Equal(ModalScreen.ModalScreens.ModalShare, ScreenManager.Instance.currentModal.screenType);
@@ -73,6 +74,7 @@ namespace FuryRoads.Tests
 			Assert.Equal(GameManager.GameStatus.Start, GameManager.gameStatus);
 			Assert.Equal(0, GameManager.Instance.playerScore);
 			Assert.False(CarScript.Instance.isDead);
+			Assert.DoesNotContain(StarSystem.Instance.starObj, star => star.activeSelf);
 		}
 
 		[Fact]
@@ -276,6 +278,8 @@ namespace FuryRoads.Tests
 			Assert.Same(logo.chineseLogo, logo.logoToSwap.sprite);
 			FontFixes fix = Play.Find<FontFixes>();
 			Assert.Equal(9f, fix.textRect.anchoredPosition.y, 3);
+			Play.Until(() => StartMissionsManager.Instance.missionsText[0].text != "", 5, "the missions");
+			Assert.Matches(@"^\p{IsCJKUnifiedIdeographs}", StartMissionsManager.Instance.missionsText[0].text);
 			Play.RunToResult();
 			Assert.Same(InGameScreen.Instance.wastedSpriteChinese, InGameScreen.Instance.wastedImg.sprite);
 			Assert.Equal(56, Play.Result.scoreText.fontSize);
