@@ -139,7 +139,6 @@ namespace FuryRoads.Tests
 			Assert.Equal(0f, CarScript.Instance.bustedTimer);
 			GameObject enemy = GameObject.FindGameObjectsWithTag("Enemy")[0];
 			CarScript.Instance.CarStop();
-			enemy.GetComponent<Rigidbody>().isKinematic = true;
 			enemy.transform.position = CarScript.Instance.transform.position + new Vector3(1.5f, 0, 0);
 			Host.Wait(GameParams.timeToBusted - 0.5f);
 			Assert.Equal(GameManager.GameStatus.During, GameManager.gameStatus);
