@@ -35,11 +35,11 @@ namespace FuryRoads.Example
 			return (RectTransform)go.AddComponent(typeof(RectTransform));
 		}
 
-		public static Image Image(string name, Transform parent)
+		public static Image Image(string name, Transform parent, string sprite = null)
 		{
 			RectTransform rt = Rect(name, parent);
 			Image img = rt.gameObject.AddComponent<Image>();
-			img.sprite = new Sprite { name = name };
+			img.sprite = new Sprite { name = sprite ?? name };
 			return img;
 		}
 

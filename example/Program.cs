@@ -17,9 +17,13 @@ namespace FuryRoads.Example
 	{
 		public const float FrameTime = 1f / 30f;
 
+		/// <summary>Between pause and resume the app is in the background and gets no frames.</summary>
+		static bool inBackground;
+
 		public static void Start(string scene = "Intro", string prefsFile = null, int seed = 1, string language = null)
 		{
 			Engine.Reset();
+			inBackground = false;
 			PlayerPrefs.UseFile(prefsFile);
 			UnityEngine.Random.InitState(seed);
 			I2.Loc.LocalizationManager.CurrentLanguageCode = "en";
@@ -34,6 +38,7 @@ namespace FuryRoads.Example
 
 		public static void Wait(float seconds)
 		{
+			if (inBackground) return;
 			int frames = Math.Max(1, (int)Math.Round(seconds / FrameTime));
 			for (int i = 0; i < frames; i++) Engine.Step(FrameTime);
 		}
@@ -164,8 +169,8 @@ namespace FuryRoads.Example
 				case "key": Key(parts[1]); break;
 				case "axis": Input.SetAxis(parts[1], float.Parse(parts[2], CultureInfo.InvariantCulture)); break;
 				case "drag": Drag(parts[1], float.Parse(parts[2], CultureInfo.InvariantCulture)); break;
-				case "pause": Engine.SendToAll("OnApplicationPause", true); Engine.Step(FrameTime); break;
-				case "resume": Engine.SendToAll("OnApplicationPause", false); Engine.Step(FrameTime); break;
+				case "pause": Engine.SendToAll("OnApplicationPause", true); inBackground = true; break;
+				case "resume": inBackground = false; Engine.SendToAll("OnApplicationPause", false); Engine.Step(FrameTime); break;
 				case "show": Console.Write(Show()); break;
 				default: Console.WriteLine("> unknown command: " + parts[0]); break;
 			}

@@ -178,8 +178,10 @@ namespace FuryRoads.Example
 			missionsModal.containerTransform = Rect("Container", missionsModal.maskTransform);
 			missionsModal.completedMissionText = Text("CompletedMissionText", missionsModal.containerTransform);
 			missionsModal.completedMissionPrizeText = Text("CompletedMissionPrize", missionsModal.containerTransform);
-			missionsModal.imgCompleted = Image("ImgCompleted", missionsModal.containerTransform).gameObject;
-			missionsModal.imgFailed = Image("ImgFailed", missionsModal.containerTransform).gameObject;
+			missionsModal.imgCompleted = Image("ImgCompleted", missionsModal.containerTransform, "completed").gameObject;
+			missionsModal.imgFailed = Image("ImgFailed", missionsModal.containerTransform, "failed").gameObject;
+			missionsModal.imgCompleted.SetActive(false);
+			missionsModal.imgFailed.SetActive(false);
 
 			GameObject messageGo = Rect("ModalManager", canvas.transform).gameObject;
 			ModalManager messages = messageGo.AddComponent<ModalManager>();

@@ -59,12 +59,12 @@ namespace FuryRoads.Example
 			ig.scoreRectTransform = ig.scoreTxt.GetComponent<RectTransform>();
 			ig.cashRectTransform = ig.cashTxt.GetComponent<RectTransform>();
 			Button("PauseButton", ig.driveInfo.transform, ig, "PauseButton");
-			ig.radiactiveIcon = Image("RadioactiveIcon", ig.driveInfo.transform);
+			ig.radiactiveIcon = Image("RadioactiveIcon", ig.driveInfo.transform, "radioactive");
 			ig.oilDropFinalPos = Rect("OilDropTarget", ig.driveInfo.transform);
 			GameObject starsGo = Rect("StarSystem", ig.driveInfo.transform).gameObject;
 			Group(starsGo);
 			StarSystem stars = starsGo.AddComponent<StarSystem>();
-			stars.starObj = Enumerable.Range(0, 8).Select(i => Image("Star" + i, starsGo.transform).gameObject).ToArray();
+			stars.starObj = Enumerable.Range(0, 8).Select(i => Image("Star" + i, starsGo.transform, "star").gameObject).ToArray();
 			stars.starPanelTrans = starsGo.GetComponent<RectTransform>();
 			stars.barImg = Image("StarBar", starsGo.transform);
 

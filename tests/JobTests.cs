@@ -191,12 +191,14 @@ namespace FuryRoads.Tests
 		{
 			Play.Start();
 			Play.Do("tap StartGame", "wait 2");
-			foreach (string[] pause in new[] { new[] { "tap PauseButton" }, new[] { "key Escape" }, new[] { "pause", "resume" } })
+			foreach (string[] pause in new[] { new[] { "tap PauseButton" }, new[] { "key Escape" }, new[] { "pause", "wait 5", "resume" } })
 			{
+				int before = GameManager.Instance.playerScore;
 				Play.Do(pause);
 				Assert.Equal(ModalScreen.ModalScreens.ModalPause, ScreenManager.Instance.currentModal.screenType);
 				Assert.Equal(0f, Time.timeScale);
 				int score = GameManager.Instance.playerScore;
+				Assert.InRange(score, before, before + 1);
 				Host.Wait(2);
 				Assert.Equal(score, GameManager.Instance.playerScore);
 				Play.Do("tap ResumeButton", "wait 1");
