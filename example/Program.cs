@@ -193,7 +193,11 @@ namespace FuryRoads.Example
 			Host.Start(scene, prefs, seed, language);
 			Host.Wait(Host.FrameTime);
 			string line;
-			while ((line = Console.ReadLine()) != null) Host.Execute(line);
+			while ((line = Console.ReadLine()) != null)
+			{
+				try { Host.Execute(line); }
+				catch (Exception e) when (e is IndexOutOfRangeException || e is FormatException) { Console.WriteLine("> bad command: " + line.Trim()); }
+			}
 		}
 	}
 }

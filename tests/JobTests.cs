@@ -21,6 +21,10 @@ namespace FuryRoads.Tests
 			Assert.True(MusicManager.Instance.menuMusic.isPlaying);
 			Host.Wait(4);
 			Assert.All(StartMissionsManager.Instance.missionsText, t => Assert.NotEqual("", t.text));
+			RectTransform missions = StartMissionsManager.Instance.containerTransform;
+			Play.Until(() => missions.anchoredPosition.y > 90, 5, "the third mission");
+			Host.Wait(1);
+			Assert.Equal(135f, missions.anchoredPosition.y, 1);
 			Play.Until(() => Play.Find<IntroScreen>() == null, 6, "the intro to end");
 		}
 

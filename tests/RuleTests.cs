@@ -106,6 +106,17 @@ namespace FuryRoads.Tests
 			Assert.Equal(ItemManager.ItemAvailability.Available, items.carAvailability[12]);
 			Assert.Equal(ItemManager.ItemAvailability.Available, items.gearAvailability[13]);
 			Assert.False(gift.buyButtonObj.activeSelf);
+
+			// Two items of one rarity: each draw gives either an even chance
+			int carWins = 0;
+			for (int i = 0; i < 40; i++)
+			{
+				items.carAvailability[12] = items.gearAvailability[13] = ItemManager.ItemAvailability.NotAvailable;
+				gift.EnterScreen();
+				gift.GetItemFromPot();
+				if (items.carAvailability[12] == ItemManager.ItemAvailability.Available) carWins++;
+			}
+			Assert.InRange(carWins, 10, 30);
 		}
 
 		// ---- score, stars, busted and wasted ----

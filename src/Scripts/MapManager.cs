@@ -1,7 +1,7 @@
 using UnityEngine;
 using System;
 
-public class MapManager : Singleton<ItemManager>
+public class MapManager : Singleton<MapManager>
 {
     public Transform carPos;
     public TextAsset txtMap;
@@ -44,8 +44,8 @@ public class MapManager : Singleton<ItemManager>
 
     private void Update()
     {
-        carPosX = Mathf.RoundToInt(carPos.position.x / 10);
-        carPosY = Mathf.RoundToInt(carPos.position.z / 10);
+        carPosX = Mathf.RoundToInt(carPos.position.x / tileSize);
+        carPosY = Mathf.RoundToInt(carPos.position.z / tileSize);
 
         Debug.Log(carPosX + "-" + carPosY);
     }

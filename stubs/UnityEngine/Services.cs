@@ -48,9 +48,11 @@ namespace UnityEngine.Advertisements
 
 namespace UnityEngine
 {
-	public class AndroidJavaObject
+	public class AndroidJavaObject : IDisposable
 	{
 		public AndroidJavaObject(string className, params object[] args) { }
+
+		public void Dispose() { }
 
 		public T GetStatic<T>(string fieldName) { return New<T>(); }
 

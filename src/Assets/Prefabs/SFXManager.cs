@@ -274,6 +274,8 @@ public class SfxManager : Singleton<SfxManager> {
             audio.volume = vol;
         if (variablePitch) {
             audio.pitch = Random.Range(.9f, 1.1f);
+        } else {
+            audio.pitch = 1f;
         }
     }
 

@@ -37,7 +37,7 @@ public class TribalDrumsManager : Singleton<TribalDrumsManager> {
 
     // Update is called once per frame
     void Update () {
-	    volume = Mathf.Lerp(rawVolume, volume, Time.deltaTime);
+	    volume = Mathf.Lerp(volume, rawVolume, Time.deltaTime);
     }
 
     public void Start () {

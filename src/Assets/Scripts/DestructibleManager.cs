@@ -32,6 +32,7 @@ public class DestructibleManager : Singleton<DestructibleManager>
             {
                 destructedObj[i].transform.position = destructedPos[i];
                 destructedObj[i].transform.rotation = destructedRot[i];
+                destructedObj[i].GetComponent<Rigidbody>().isKinematic = true;
                 Destroy(destructedObj[i].GetComponent<HasBeenTouched>());
             }
             else

@@ -176,7 +176,7 @@ public class InGameScreen : GameScreen
          
         Dictionary<string, object> stats = new Dictionary<string, object>();
  		stats.Add("car", GameManager.Instance.activeCar.name.Replace("(Clone)", string.Empty).Trim());
- 		stats.Add("gear", GameManager.Instance.activeGear.name.Replace("(Clone)", string.Empty).Trim());
+ 		stats.Add("gear", GameManager.Instance.activeGear ? GameManager.Instance.activeGear.name.Replace("(Clone)", string.Empty).Trim() : string.Empty);
 
 		Analytics.CustomEvent(eventName, stats);
 

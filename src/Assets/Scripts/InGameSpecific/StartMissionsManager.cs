@@ -80,7 +80,7 @@ public class StartMissionsManager : MonoBehaviour {
 			mySequence.Insert(2.5f, containerTransform.DOAnchorPos(new Vector2(0, 90), 0.5f).SetEase(easeType));
 			mySequence.Insert(4.5f, containerTransform.DOAnchorPos(new Vector2(0, 135), 0.5f).SetEase(easeType));
 
-			mySequence.Insert(4.5f, containerTransform.DOAnchorPos(new Vector2(0, 180), 0.5f).SetEase(easeType));
+			mySequence.Insert(6.5f, containerTransform.DOAnchorPos(new Vector2(0, 180), 0.5f).SetEase(easeType));
 
 			mySequence.Insert(6.5f, maskTransform.DOAnchorPos(new Vector2(maskWidth, 0), 0.5f).SetEase(easeType).OnComplete(() => {
 				DeactivateObject();

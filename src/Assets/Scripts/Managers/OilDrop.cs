@@ -38,7 +38,7 @@ public class OilDrop : MonoBehaviour {
 	}
 
 	IEnumerator OilAnimationInstantiate() {
-		for (int i = 0; i < Random.Range(5, 10); i++){
+		for (int i = 0, drops = Random.Range(5, 10); i < drops; i++){
 			StartCoroutine(OilAnimationLoop());
 			yield return new WaitForSeconds(0.1f);
 		}
@@ -47,7 +47,7 @@ public class OilDrop : MonoBehaviour {
 	IEnumerator OilAnimationLoop () {
 
 		if (GameManager.gameStatus != GameManager.GameStatus.During) {
-			yield return null;
+			yield break;
 		}
 
 		float waitTime = Random.Range(0.5f, 1f);

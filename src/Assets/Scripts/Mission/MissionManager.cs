@@ -67,7 +67,8 @@ public class MissionManager : Singleton<MissionManager>
         Distance,
         Destroy,
         Collect,
-        Time
+        Time,
+        None
     }
 
     public enum QuestDifficulty
@@ -219,7 +220,7 @@ public class MissionManager : Singleton<MissionManager>
                 return QuestCategory.Time;
 
             default:
-                return QuestCategory.Distance;
+                return QuestCategory.None;
         }
     }
     #endregion

@@ -87,6 +87,7 @@ public class GiftScreen : GameScreen
 
 
 		Reset ();
+		itemPot.Clear ();
 		AddItemsToPot ();
 
 		playerCash = Singleton<GameManager>.Instance.playerCash;
@@ -98,7 +99,7 @@ public class GiftScreen : GameScreen
 			buyButtonObj.GetComponent<Image> ().color = normalAlphaColor;
 			buyButtonObj.GetComponent<Image> ().DOFade(0.1f, 0.5f).SetLoops(-1, LoopType.Yoyo).SetEase(Ease.InSine);
 		} else {
-			Singleton<ModalManager>.Instance.ShowMessage(ScriptLocalization.Get("More vehicles coming soon!"));
+			Singleton<ModalManager>.Instance.ShowMessage(itemPot.Count > 0 ? (100 - playerCash) + " " + ScriptLocalization.Get("Cash to go").ToUpper() : ScriptLocalization.Get("More vehicles coming soon!"));
 			buyButtonObj.SetActive (false);
 		}
 
@@ -287,7 +288,7 @@ public class GiftScreen : GameScreen
 	public void GetItemFromPot()
 	{
 		//NO GETTING THE SAME
-		itemPot.Sort ((x, y) => (Random.value < 0.5f) ? -1 : 1);
+		Utils.ListShuffle (itemPot);
 		int choice = itemPot [0];
 		for (int i = 0; i < itemPot.Count; i++) {
 			if (itemPot [i] == choice) {

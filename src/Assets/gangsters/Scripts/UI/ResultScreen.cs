@@ -216,8 +216,6 @@ public class ResultScreen : GameScreen {
             case SecondButtonStatus.EarnCash:
                 if (Advertisement.IsReady("rewardedVideo"))
                 {
-                    PlayerPrefs.SetInt("WatchedVideo", 1);
-
                     var options = new ShowOptions { resultCallback = HandleShowResult };
                     Advertisement.Show("rewardedVideo", options);
                 }
@@ -336,7 +334,7 @@ public class ResultScreen : GameScreen {
                 break;
             case SecondButtonStatus.WaitFor:
                 TimeSpan timeSpan = Singleton<GiftManager>.Instance.GetTimeDifference();
-                int timeInSeconds = Mathf.RoundToInt((float)(GameParams.secondsForFreeGift - timeSpan.TotalSeconds));
+                int timeInSeconds = Mathf.RoundToInt(Mathf.Max(0f, (float)(GameParams.secondsForFreeGift - timeSpan.TotalSeconds)));
                 int timeHours = timeInSeconds / 3600;
                 int timeMinutes = (timeInSeconds % 3600) / 60;
                 secondButtonTxt.text = ScriptLocalization.Get("Free cash in").ToUpper() + " " + timeHours.ToString("00") + ":" + timeMinutes.ToString("00");
@@ -406,6 +404,7 @@ public class ResultScreen : GameScreen {
         switch (result)
         {
             case ShowResult.Finished:
+                PlayerPrefs.SetInt("WatchedVideo", 1);
                 Singleton<GameManager>.Instance.playerCash += GameParams.coinsEarnedForVideo;
                 Singleton<GameManager>.Instance.lastCashEarned = GameParams.coinsEarnedForVideo;
                 secondButtonStatus = SecondButtonStatus.Earned;
@@ -510,9 +509,9 @@ public class ResultScreen : GameScreen {
 
     bool IsAppInstalled(string bundleID)
     {
-        AndroidJavaClass up = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-        AndroidJavaObject currentActivity = up.GetStatic<AndroidJavaObject>("currentActivity");
-        AndroidJavaObject packageManager = currentActivity.Call<AndroidJavaObject>("getPackageManager");
+        using AndroidJavaClass up = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+        using AndroidJavaObject currentActivity = up.GetStatic<AndroidJavaObject>("currentActivity");
+        using AndroidJavaObject packageManager = currentActivity.Call<AndroidJavaObject>("getPackageManager");
         Debug.Log(" ********LaunchOtherApp ");
         AndroidJavaObject launchIntent = null;
         try
@@ -523,6 +522,8 @@ public class ResultScreen : GameScreen {
         {
             Debug.Log("exception" + ex.Message);
         }
+        if (launchIntent != null)
+            launchIntent.Dispose();
         if (launchIntent == null)
             return false;
         else
