@@ -333,7 +333,7 @@ namespace FuryRoads.Example
 			GameObject laser = root("LaserFence");
 			laser.transform.position = new Vector3(-20, 0, 60);
 			Mesh(laser);
-			laser.AddComponent<TextureTiling>();
+			laser.AddComponent<LaserTextureMover>();
 			GameObject windmill = root("Windmill");
 			windmill.transform.position = new Vector3(-30, 0, 120);
 			Mesh(windmill);

@@ -58,6 +58,9 @@ namespace FuryRoads.Tests
 			man.carDamage += 1000;
 			Assert.False(man.GetComponent<Man>().Graphics.activeSelf);
 			Assert.True(man.GetComponent<Man>().Death.isPlaying);
+			man.GetComponent<Man>().Death.Stop();
+			man.carDamage += 1000;
+			Assert.False(man.GetComponent<Man>().Death.isPlaying);
 			Assert.True(GameManager.Instance.playerScore >= score + 5);
 			Play.Until(() => Play.All<EnemyGearScript>().Any(g => g.particle.activeSelf), 30, "an enemy weapon to fire");
 		}
@@ -78,6 +81,109 @@ namespace FuryRoads.Tests
 			float top = CarScript.Instance.carController.m_Topspeed;
 			Assert.Equal(1, UnlockableManager.Instance.nitroSelection);
 			Play.Until(() => CarScript.Instance.carController.m_Topspeed > top * 1.5f, 8, "the nitro");
+		}
+
+		[Fact]
+		public void GearAimsAtTheClosestLivingEnemyThatCanBeStoppedAgainAfterAStop()
+		{
+			Play.Start(prefs: WithGear(16));
+			Play.Do("tap StartGame", "wait 0.5");
+			EnemyManager.Instance.SpawnEnemy(EnemyManager.Enemy.DeathBuggy);
+			Play.Until(() => Play.All<EnemyCar>().Any(e => e.carId == 0), 5, "the first enemy");
+			EnemyManager.Instance.SpawnEnemy(EnemyManager.Enemy.FireWall);
+			Play.Until(() => Play.All<EnemyCar>().Any(e => e.carId == 1), 5, "the second enemy");
+			Host.Wait(0.1f);
+			EnemyCar dead = Play.All<EnemyCar>().Single(e => e.carId == 0), alive = Play.All<EnemyCar>().Single(e => e.carId == 1);
+			Transform car = CarScript.Instance.transform;
+			dead.carDamage += 1000;
+			dead.transform.position = car.position + car.right * 6;
+			alive.transform.position = car.position + car.right * 40;
+			Assert.Same(alive.gameObject, EnemyManager.Instance.ClosestEnemyFromPlayer());
+
+			alive.StopFor(1.5f);
+			Host.Wait(1.6f);
+			alive.StopFor(1.5f);
+			Host.Wait(0.5f);
+			Assert.NotEqual(RigidbodyConstraints.None, alive.GetComponent<Rigidbody>().constraints);
+		}
+
+		[Fact]
+		public void APiercingSniperShotStopsEachEnemyItHitsAndItsTraceRunsAlongTheShot()
+		{
+			Play.Start(prefs: WithGear(3));
+			GearScript rifle = GearScript.Instance;
+			rifle.penetrate = true;
+			Play.Do("tap StartGame", "wait 0.5");
+			EnemyManager.Instance.SpawnEnemy(EnemyManager.Enemy.DeathBuggy);
+			EnemyManager.Instance.SpawnEnemy(EnemyManager.Enemy.FireWall);
+			Play.Until(() => Play.All<EnemyCar>().Count() == 2, 5, "two enemies");
+			EnemyCar[] row = Play.All<EnemyCar>().OrderBy(e => e.carId).ToArray();
+			Transform car = CarScript.Instance.transform;
+			LineRenderer trace = rifle.secondParticle.GetComponent<LineRenderer>();
+			for (float t = 0; t < 12 && trace.positions[1] == Vector3.zero; t += Host.FrameTime)
+			{
+				row[0].transform.position = car.position + car.forward * 10;
+				row[1].transform.position = car.position + car.forward * 18;
+				GameManager.Instance.playerScore = 0; // no other spawns: the row is the nearest target
+				Engine.Step(Host.FrameTime);
+			}
+			Assert.NotEqual(RigidbodyConstraints.None, row[1].GetComponent<Rigidbody>().constraints);
+			Assert.InRange((trace.positions[1] - car.position).magnitude, 100f, 140f);
+		}
+
+		[Fact]
+		public void ARocketPushesWhatItHitsAwayFromItselfAndFliesAsFarAtAnyFrameRate()
+		{
+			Play.Start(prefs: WithGear(2));
+			Play.Do("tap StartGame", "wait 0.5");
+			GameObject prefab = GearScript.Instance.particle;
+			EnemyManager.Instance.SpawnEnemy(EnemyManager.Enemy.DeathBuggy);
+			Play.Until(() => Play.All<EnemyCar>().Any(), 5, "an enemy");
+			EnemyCar enemy = Play.All<EnemyCar>().First();
+			Rigidbody body = enemy.GetComponent<Rigidbody>();
+			Assert.True(enemy.transform.position.magnitude > 100);
+			GameObject rocket = Object.Instantiate(prefab, enemy.transform.position + body.velocity.normalized * 5 + Vector3.up * 0.5f, Quaternion.identity);
+			rocket.transform.LookAt(enemy.transform.position + Vector3.up * 0.5f);
+			GearMoveTowardsPlayer move = rocket.GetComponent<GearMoveTowardsPlayer>();
+			move.speed = 1.2f;
+			move.tag = "Enemy";
+			rocket.SetActive(true);
+			Vector3 before = body.velocity;
+			for (int i = 0; i < 30 && rocket.GetComponent<BoxCollider>() != null; i++)
+			{
+				before = body.velocity;
+				Engine.Step(Host.FrameTime);
+			}
+			Assert.True(Vector3.Dot(body.velocity - before, rocket.transform.forward) > 10);
+
+			float[] flown = new float[2];
+			for (int rate = 0; rate < 2; rate++)
+			{
+				rocket = Object.Instantiate(prefab, CarScript.Instance.transform.position + Vector3.up * 50, Quaternion.identity);
+				rocket.GetComponent<GearMoveTowardsPlayer>().speed = 1.2f;
+				rocket.SetActive(true);
+				Vector3 from = rocket.transform.position;
+				for (int i = 0; i < 15 * (rate + 1); i++) Engine.Step(0.5f / (15 * (rate + 1)));
+				flown[rate] = (rocket.transform.position - from).magnitude;
+			}
+			Assert.Equal(flown[0], flown[1], 1);
+		}
+
+		[Fact]
+		public void AParticleDestroyedInThePoolIsDroppedAndThePoolServesAgain()
+		{
+			Play.Start();
+			ParticleManager particles = ParticleManager.Instance;
+			List<GameObject> pool = particles.particlePoolObj[ParticleManager.Type.DamageEmp];
+			particles.NewParticle(ParticleManager.Type.DamageEmp, Vector3.zero);
+			Host.Wait(5.5f);
+			Object.Destroy(pool.Single());
+			Host.Wait(0.1f);
+			particles.NewParticle(ParticleManager.Type.DamageEmp, Vector3.zero);
+			Host.Wait(5.5f);
+			GameObject pooled = pool.Last();
+			particles.NewParticle(ParticleManager.Type.DamageEmp, Vector3.zero);
+			Assert.True(pooled.activeSelf);
 		}
 
 		[Fact]

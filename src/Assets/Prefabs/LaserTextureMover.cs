@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class TextureTiling : MonoBehaviour {
+public class LaserTextureMover : MonoBehaviour {
 
 	// Use this for initialization
 	public Renderer rend;

@@ -100,7 +100,7 @@ public class EnemyCar : MonoBehaviour
 					HideWhiteSmoke();
 					ShowBlackSmoke();
 				}
-				if (_damage >= carMaxDamage)
+				if (_damage >= carMaxDamage && !isDead)
 				{
 					HideBlackSmoke();
 					CarStop();
@@ -237,6 +237,10 @@ public class EnemyCar : MonoBehaviour
 			{
 				_rigidbody.constraints = RigidbodyConstraints.None;
 			}
+		}
+		else
+		{
+			stopForSecondsTimer = 0f;
 		}
 		this.soundCounter += Time.deltaTime;
 		playerDistance = (transform.position - CarScript.Instance.transform.position).magnitude;
@@ -527,6 +531,7 @@ public class EnemyCar : MonoBehaviour
 					{
 						Singleton<SfxManager>.Instance.PlaySFXAt(SfxManager.Type.Crash, 0.5f, transform.position, false, true);
 					}
+					soundCounter = 0f;
 				}
 			}
 		}

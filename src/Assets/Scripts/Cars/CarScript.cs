@@ -460,6 +460,7 @@ public class CarScript : MonoBehaviour
         InGameScreen.Instance.showRadiactiveIcon = false;
 
         insideAcidPool = false;
+        hasHit = false;
     }
 
     public void CarStart()
@@ -728,6 +729,7 @@ public class CarScript : MonoBehaviour
                         {
                             Singleton<SfxManager>.Instance.PlaySFXAt(SfxManager.Type.Crash, 0.5f, transform.position, false, true);
                         }
+                        soundCounter = 0;
                     }
                 }
 

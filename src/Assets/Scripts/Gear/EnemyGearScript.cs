@@ -209,7 +209,7 @@ public class EnemyGearScript : MonoBehaviour
 
                         for (int i = 0; i < fireBullets; i++)
                         {
-                            shotPos = (-fireRadius / 2) + (i * (fireRadius / fireBullets));
+                            shotPos = (-fireRadius / 2f) + ((i + 0.5f) * ((float)fireRadius / fireBullets));
 
                             castFrom = transform.position + adjustment;
 
@@ -218,7 +218,7 @@ public class EnemyGearScript : MonoBehaviour
                             spreadAngle = Quaternion.AngleAxis(shotPos, new Vector3(0, 1, 0));
                             _dir = spreadAngle * raycastDir;
 
-                            if (Physics.Raycast(castFrom, _dir * _distance, out hit))
+                            if (Physics.Raycast(castFrom, _dir, out hit, _distance))
                             {
                                 GameObject ob;
 

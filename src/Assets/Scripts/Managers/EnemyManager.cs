@@ -269,9 +269,9 @@ public class EnemyManager : Singleton<EnemyManager> {
 
                 if (dSqrToTarget < closestDistanceSqr)
                 {
-                    closestDistanceSqr = dSqrToTarget;
                     if (!enemies[a].GetComponent<EnemyCar>().isDead)
                     {
+                        closestDistanceSqr = dSqrToTarget;
                         bestTarget = enemies[a];
                     }
                 }

@@ -22,7 +22,7 @@ public class GearDropPhysics : MonoBehaviour
             {
                 Singleton<GameManager>.Instance.carDamage += damage;
                 Singleton<ParticleManager>.Instance.NewParticle(ParticleManager.Type.CarExplosion, transform.position, null, true);
-                collision.collider.attachedRigidbody.AddExplosionForce(600f, collision.transform.position, 100f, 0f, ForceMode.Impulse);
+                collision.collider.attachedRigidbody.AddExplosionForce(600f, transform.position, 100f, 0f, ForceMode.Impulse);
                 Singleton<SfxManager>.Instance.PlaySFXAt(SfxManager.Type.Explosion, 0.75f, transform.position, false, true);
                 Destroy(gameObject);
             }
@@ -35,7 +35,7 @@ public class GearDropPhysics : MonoBehaviour
                 {
                     collision.collider.gameObject.GetComponent<EnemyCar>().carDamage += damage;
                     Singleton<ParticleManager>.Instance.NewParticle(ParticleManager.Type.CarExplosion, transform.position, null, true);
-                    collision.collider.attachedRigidbody.AddExplosionForce(600f, collision.transform.position, 100f, 0f, ForceMode.Impulse);
+                    collision.collider.attachedRigidbody.AddExplosionForce(600f, transform.position, 100f, 0f, ForceMode.Impulse);
                     Singleton<SfxManager>.Instance.PlaySFXAt(SfxManager.Type.Explosion, 0.75f, transform.position, false, true);
                     Destroy(gameObject);
                 }

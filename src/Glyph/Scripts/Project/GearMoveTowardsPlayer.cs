@@ -12,7 +12,7 @@ public class GearMoveTowardsPlayer : MonoBehaviour
     void Update ()
     {
         if (!stop)
-        transform.position += transform.forward * speed;
+        transform.position += transform.forward * speed * 30f * Time.deltaTime;
         else transform.localScale = Vector3.Lerp(transform.localScale, Vector3.zero, 0.1f);
         timer += Time.deltaTime;
         if (timer > 4f) Destroy(gameObject);
@@ -31,7 +31,7 @@ public class GearMoveTowardsPlayer : MonoBehaviour
                 Singleton<GameManager>.Instance.carDamage += damage;
             }
 
-            collider.attachedRigidbody.AddExplosionForce(30000f, Vector3.zero, 100f, 0f, ForceMode.Impulse);
+            collider.attachedRigidbody.AddExplosionForce(30000f, transform.position, 100f, 0f, ForceMode.Impulse);
             Singleton<ParticleManager>.Instance.NewParticle(ParticleManager.Type.CarExplosion, transform.position, null, true);
 
             gameObject.transform.SetParent(collider.transform);

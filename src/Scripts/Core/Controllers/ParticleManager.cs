@@ -144,6 +144,7 @@ public class ParticleManager : Singleton<ParticleManager> {
 					particlePoolObj[type].RemoveAt (0);
 					particleExist = true;
 				} else {
+					particlePoolObj[type].RemoveAt (0);
 					particleExist = false;
 				}
 			} else {
@@ -212,6 +213,7 @@ public class ParticleManager : Singleton<ParticleManager> {
 		
 		if (obj) {
 			obj.SetActive (false);
+			obj.transform.SetParent (particlePool, true);
 			particlePoolObj[type].Add (obj);
 		}
 	}

@@ -435,7 +435,7 @@ public class GearScript : MonoBehaviour
 
                             for (int i = 0; i < fireBullets; i++)
                             {
-                                shotPos = (-fireRadius / 2) + (i * (fireRadius / fireBullets));
+                                shotPos = (-fireRadius / 2f) + ((i + 0.5f) * ((float)fireRadius / fireBullets));
                                 castFrom = transform.position + adjustment;
                                 raycastDir = target.transform.position - transform.position;
                                 spreadAngle = Quaternion.AngleAxis(shotPos, new Vector3(0f, 1f, 0f));
@@ -443,7 +443,7 @@ public class GearScript : MonoBehaviour
 
                                 if (!penetrate)
                                 {
-                                    if (Physics.Raycast(castFrom, _dir * _distance, out hit))
+                                    if (Physics.Raycast(castFrom, _dir, out hit, _distance))
                                     {
                                         GameObject hitObject;
 
@@ -453,7 +453,7 @@ public class GearScript : MonoBehaviour
 
                                             if (subCategory == SubCategory.SniperRifle)
                                             {
-                                                StopEnemyCar();
+                                                hit.collider.gameObject.GetComponent<EnemyCar>().StopFor(1);
                                             }
 
                                             hitObject = hit.collider.gameObject;
@@ -494,7 +494,7 @@ public class GearScript : MonoBehaviour
                                         {
                                             hits[j].collider.gameObject.GetComponent<EnemyCar>().carDamage += damage;
 
-                                            StopEnemyCar();
+                                            hits[j].collider.gameObject.GetComponent<EnemyCar>().StopFor(1);
                                         }
 
                                         ParticleManager.Instance.NewParticle(ParticleManager.Type.DamageExplosion, hits[j].point);
@@ -681,7 +681,7 @@ public class GearScript : MonoBehaviour
                             }
                             else
                             {
-                                secondParticle.GetComponent<LineRenderer>().SetPosition(1, _dir * _distance);
+                                secondParticle.GetComponent<LineRenderer>().SetPosition(1, castFrom + _dir.normalized * _distance);
                             }
 
                             break;
@@ -771,7 +771,7 @@ public class GearScript : MonoBehaviour
                         case FireSequence.Cooling:
                             HideParticle();
                             cooldownTimer += Time.deltaTime;
-                            if (cooldownTimer - 1f > cooldown)
+                            if (cooldownTimer > cooldown - 1f)
                             {
                                 ShowParticle();
                             }
@@ -979,7 +979,7 @@ public class GearScript : MonoBehaviour
             {
                 float dist = (this.transform.position - hits[i].transform.position).magnitude;
                 Vector3 dir = hits[i].transform.position - this.transform.position;
-                Vector3 force = dir * 3000000;
+                Vector3 force = dir.normalized * 3000000;
 
                 if (hits[i].gameObject.GetComponent<EnemyCar>().carId != 3)
                 {
