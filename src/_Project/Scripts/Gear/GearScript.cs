@@ -453,7 +453,7 @@ public class GearScript : MonoBehaviour
 
                                             if (subCategory == SubCategory.SniperRifle)
                                             {
-                                                hit.collider.gameObject.GetComponent<EnemyCar>().StopFor(1);
+                                                StopEnemyCar(hit.collider.gameObject);
                                             }
 
                                             hitObject = hit.collider.gameObject;
@@ -494,7 +494,7 @@ public class GearScript : MonoBehaviour
                                         {
                                             hits[j].collider.gameObject.GetComponent<EnemyCar>().carDamage += damage;
 
-                                            hits[j].collider.gameObject.GetComponent<EnemyCar>().StopFor(1);
+                                            StopEnemyCar(hits[j].collider.gameObject);
                                         }
 
                                         ParticleManager.Instance.NewParticle(ParticleManager.Type.DamageExplosion, hits[j].point);
@@ -909,9 +909,9 @@ public class GearScript : MonoBehaviour
         }
     }
 
-    void StopEnemyCar()
+    void StopEnemyCar(GameObject enemy)
     {
-        target.GetComponent<EnemyCar>().StopFor(1);
+        enemy.GetComponent<EnemyCar>().StopFor(1);
     }
 
     void HitImpactPhysics(Vector3 position)
