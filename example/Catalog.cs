@@ -276,7 +276,7 @@ namespace FuryRoads.Example
 		static GameObject EnemyGear(GameObject enemy, string name, EnemyGearScript.SubCategory sub, int damage, int distance, float cooldown,
 			int radius, int bullets, GameObject particle)
 		{
-			GameObject gear = Obj(name, enemy.transform, new Vector3(0, 1.5f, 0));
+			GameObject gear = Obj(name, enemy.transform, new Vector3(0, 0.5f, 0));
 			EnemyGearScript eg = gear.AddComponent<EnemyGearScript>();
 			eg.subCategory = sub;
 			eg.gearRate = EnemyGearScript.GearRate.OneSec;

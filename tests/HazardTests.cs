@@ -63,6 +63,15 @@ namespace FuryRoads.Tests
 			Assert.False(man.GetComponent<Man>().Death.isPlaying);
 			Assert.True(GameManager.Instance.playerScore >= score + 5);
 			Play.Until(() => Play.All<EnemyGearScript>().Any(g => g.particle.activeSelf), 30, "an enemy weapon to fire");
+
+			EnemyManager.Instance.SpawnEnemy(EnemyManager.Enemy.BossFoot);
+			Play.Until(() => Exists("Rocket(Clone)"), 15, "a rocket from the enemy");
+			GameObject rocket = Engine.AllObjects.First(o => o.name == "Rocket(Clone)" && o.activeInHierarchy);
+			damage = GameManager.Instance.carDamage;
+			CarScript.Instance.CarStop();
+			car.position = new Vector3(rocket.transform.position.x, car.position.y, rocket.transform.position.z) + rocket.transform.forward * 6;
+			Play.Until(() => rocket.transform.parent == car, 1, "the rocket to hit the car");
+			Assert.True(GameManager.Instance.carDamage >= damage + 40);
 		}
 
 		[Fact]
