@@ -27,7 +27,7 @@ public class ModalBundle : ModalScreen
   }
   #region Message
 
-  protected virtual void SetupModal(bool setupIsOKCancelBut2tons = true)
+  protected virtual void SetupModal(bool setupIsOKCancelButtons = true)
   {
     if (NativeOSManager.Instance.itemDataAvailable)
     {

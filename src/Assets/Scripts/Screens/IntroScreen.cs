@@ -37,7 +37,7 @@ public class IntroScreen : MonoBehaviour
 	bool doneLoading;
 	bool allowLoading;
 
-	string progress = "GameSceneDralavex";
+	string gameScene = "GameSceneDralavex";
 
 	void Awake()
 	{
@@ -54,7 +54,7 @@ public class IntroScreen : MonoBehaviour
 	IEnumerator Load()
     {
 		// The Application loads the Scene in the background as the current Scene runs.
-	   	AsyncOperation async = UnityEngine.SceneManagement.SceneManager.LoadSceneAsync(progress);
+	   	AsyncOperation async = UnityEngine.SceneManagement.SceneManager.LoadSceneAsync(gameScene);
 
        	//Wait until the last operation completes
        	yield return async;

@@ -47,7 +47,6 @@ public class ShopScreen : GameScreen
 	private int carToUnlockId;
 	private int gearToUnlockId;
 	private int activeCarPos, activeGearPos;
-	private static Utils.Action mm;
 	private int isOnBatterySaver;
     #endregion
     public enum Category
