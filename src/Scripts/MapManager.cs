@@ -31,7 +31,7 @@ public class MapManager : Singleton<MapManager>
             {
                 int currentTileId = int.Parse(colTxt[j]);
 
-                Vector3 tilePos = new Vector3((float)i * tileSize, 0, (float)j * tileSize);
+                Vector3 tilePos = new Vector3(i * tileSize, 0, j * tileSize);
 
                 tileId[i, j] = currentTileId;
 

@@ -90,7 +90,7 @@ public class EnemyCar : MonoBehaviour
 			_damage = value;
 			if (GameManager.gameStatus == GameManager.GameStatus.During)
 			{
-				health = (carMaxDamage - carDamage) / ((float)carMaxDamage / 1f);
+				health = (carMaxDamage - carDamage) / (float)carMaxDamage;
 				if (health < 0.5f)
 				{
 					ShowWhiteSmoke();
@@ -230,7 +230,7 @@ public class EnemyCar : MonoBehaviour
 
 	void Update()
 	{
-		if (!isDead && ModifyConstraint && _rigidbody.constraints != 0)
+		if (!isDead && ModifyConstraint && _rigidbody.constraints != RigidbodyConstraints.None)
 		{
 			stopForSecondsTimer += Time.deltaTime;
 			if (stopForSecondsTimer > 1f)
@@ -422,7 +422,7 @@ public class EnemyCar : MonoBehaviour
 			{
 				StartCoroutine(StopForSeconds(seconds));
 			}
-		}, delay, null);
+		}, delay);
 	}
 
 	public void ChangeDir(float seconds, bool slip)

@@ -137,7 +137,7 @@ public class GameManager : Singleton<GameManager>
 			_damage = value;
 			if (gameStatus == GameStatus.During)
 			{
-				health = ((float)carMaxDamage - carDamage) / ((float)carMaxDamage / 1f);
+				health = ((float)carMaxDamage - carDamage) / carMaxDamage;
 				if (health < 0.6f)
 				{
 					CarScript.Instance.ShowWhiteSmoke();
@@ -237,11 +237,11 @@ public class GameManager : Singleton<GameManager>
 		spawnEventIndex = 0;
 		_activeCar = PlayerPrefs.GetInt("ActiveCar", 0);
 		_activeGear = PlayerPrefs.GetInt("ActiveGear", 5);
-		if ((bool)activeCar)
+		if (activeCar)
 		{
 			Destroy(activeCar);
 		}
-		if ((bool)activeGear)
+		if (activeGear)
 		{
 			Destroy(activeGear);
 		}
@@ -255,7 +255,7 @@ public class GameManager : Singleton<GameManager>
 
 	protected void InitializeSpawnList()
 	{
-		spawnEvents = SpawnEvents.OrderBy((ScoreSpawnEvent o) => o.TargetScore).ToArray();
+		spawnEvents = SpawnEvents.OrderBy(o => o.TargetScore).ToArray();
 	}
 
 	public void Init()

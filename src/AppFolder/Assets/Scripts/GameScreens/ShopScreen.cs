@@ -590,12 +590,12 @@ public class ShopScreen : GameScreen
 
     private int carIndex()
     {
-        return Mathf.Clamp(Mathf.RoundToInt(_carIndex) - 1, 0, cars - 1);
+        return Mathf.Clamp(_carIndex - 1, 0, cars - 1);
     }
 
     private int gearIndex()
     {
-        return Mathf.Clamp(Mathf.RoundToInt(_gearIndex) - 1, 0, gears - 1);
+        return Mathf.Clamp(_gearIndex - 1, 0, gears - 1);
     }
 	
 	public int CarByOrder(int index)
@@ -653,10 +653,10 @@ public class ShopScreen : GameScreen
             gearButton.SetActive(true);
         }
 
-        Utils.CallDelayCoroutine(new Utils.Action(delegate {
+        Utils.CallDelayCoroutine(() => {
 
         Singleton<UnlockableManager>.Instance.CheckForDoublesUnlock(); 
-        }), 0.1f, null);
+        }, 0.1f);
     }
 	
 		

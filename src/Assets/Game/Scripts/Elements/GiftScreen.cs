@@ -72,9 +72,6 @@ public class GiftScreen : GameScreen
 
 	public MeshRenderer[] textMeshMaterial;
 
-	public GiftScreen () {
-	}
-
 
 	public override void EnterScreen()
 	{
@@ -415,9 +412,9 @@ public class GiftScreen : GameScreen
 	public void StartGameWithWonVehicle()
 	{
 		Singleton<ScreenManager>.Instance.ChangeScreen(GameScreens.Reload);
-		Utils.CallDelayCoroutine (new Utils.Action (() => {
+		Utils.CallDelayCoroutine (() => {
 			_Exit ();
-		}), 1f);
+		}, 1f);
 		Singleton<SfxManager>.Instance.PlaySFXAt(SfxManager.Type.ItemSelect, 0.5f, Vector3.zero, true);
 	}
 
