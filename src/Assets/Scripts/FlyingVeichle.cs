@@ -119,9 +119,9 @@ public class FlyingVeichle : MonoBehaviour
         Vector2 currentDir2 = new Vector2(currentDir.x, currentDir.z);
         float targetAngle = Mathf.Atan2(targetDir2.y, targetDir2.x);
         float currentAngle = Mathf.Atan2(currentDir2.y, currentDir2.x);
-        float angleDiff = ((targetAngle - currentAngle) + 3.1415927f) % 6.2831855f - 3.1415927f;
-        float wrappedDiff = (angleDiff < -3.1415927f) ? (angleDiff + 6.2831855f) : angleDiff;
-        float maxRadians = maxAngle * 0.01745329f;
+        float angleDiff = ((targetAngle - currentAngle) + Mathf.PI) % (Mathf.PI * 2f) - Mathf.PI;
+        float wrappedDiff = (angleDiff < -Mathf.PI) ? (angleDiff + Mathf.PI * 2f) : angleDiff;
+        float maxRadians = maxAngle * Mathf.Deg2Rad;
         if (Mathf.Abs(wrappedDiff) > maxRadians)
         {
             wrappedDiff = currentAngle + (maxRadians * Mathf.Sign(wrappedDiff));

@@ -90,13 +90,13 @@ public class GiftScreen : GameScreen
 		playerCash = Singleton<GameManager>.Instance.playerCash;
 		cashTxt.text = playerCash.ToString ();
 
-		if (Singleton<GameManager>.Instance.playerCash >= 100 && (itemPot.Count > 0)) {
+		if (Singleton<GameManager>.Instance.playerCash >= GameParams.coinsForNewItem && (itemPot.Count > 0)) {
 			buyButtonObj.SetActive (true);
 			DOTween.Kill (buyButtonObj.GetComponent<Image>());
 			buyButtonObj.GetComponent<Image> ().color = normalAlphaColor;
 			buyButtonObj.GetComponent<Image> ().DOFade(0.1f, 0.5f).SetLoops(-1, LoopType.Yoyo).SetEase(Ease.InSine);
 		} else {
-			Singleton<ModalManager>.Instance.ShowMessage(itemPot.Count > 0 ? (100 - playerCash) + " " + ScriptLocalization.Get("Cash to go").ToUpper() : ScriptLocalization.Get("More vehicles coming soon!"));
+			Singleton<ModalManager>.Instance.ShowMessage(itemPot.Count > 0 ? (GameParams.coinsForNewItem - playerCash) + " " + ScriptLocalization.Get("Cash to go").ToUpper() : ScriptLocalization.Get("More vehicles coming soon!"));
 			buyButtonObj.SetActive (false);
 		}
 
@@ -146,7 +146,7 @@ public class GiftScreen : GameScreen
 		wonItemTransform.localScale = new Vector3 (0, 0, 1);
 		wonItemTransform.DOScale (Vector3.one, 0.5f).SetEase (Ease.OutBack);
 
-		if (Singleton<GameManager>.Instance.playerCash >= 100 && (itemPot.Count > 0)) {
+		if (Singleton<GameManager>.Instance.playerCash >= GameParams.coinsForNewItem && (itemPot.Count > 0)) {
 			buyButtonObj.SetActive (true);
 			DOTween.Kill (buyButtonObj.GetComponent<Image>());
 			buyButtonObj.GetComponent<Image> ().color = normalAlphaColor;
@@ -359,7 +359,7 @@ public class GiftScreen : GameScreen
 		Reset ();
 		buyButtonObj.SetActive (false);
 		backButton.interactable = false;
-		Singleton<GameManager>.Instance.playerCash -= 100;
+		Singleton<GameManager>.Instance.playerCash -= GameParams.coinsForNewItem;
 		cashTxt.text = Singleton<GameManager>.Instance.playerCash.ToString ();
 		SetupNewItem ();
 		raritySlotTransform.DOKill ();

@@ -431,7 +431,7 @@ public class ResultScreen : GameScreen {
         cashTxt.text = playerCash.ToString();
 
         // first button status
-        if (playerCash >= 100)
+        if (playerCash >= GameParams.coinsForNewItem)
         {
             firstButtonStatus = FirstButtonStatus.WinNewItem;
         }
