@@ -8,7 +8,7 @@ using Xunit;
 
 namespace FuryRoads.Tests
 {
-	/// <summary>The rules the jobs rest on, through the game as the start joins it.</summary>
+	/// <summary>The rules the features rest on, through the game as the start joins it.</summary>
 	public class RuleTests
 	{
 		// ---- missions ----

@@ -8,8 +8,8 @@ using Xunit;
 
 namespace FuryRoads.Tests
 {
-	/// <summary>One test a job, played from the start with the example's commands.</summary>
-	public class JobTests
+	/// <summary>One test a feature, played from the start with the example's commands.</summary>
+	public class FeatureTests
 	{
 		[Fact]
 		public void Start_TheIntroLoadsTheGameSceneOnTheMenuWithMusicAndMissions()
